@@ -1,0 +1,9 @@
+namespace Dalmevan.Sauce.Internal.Ads
+{
+    public enum AdUnitType
+    {
+        Banner,
+        Interstitial,
+        RewardedVideo
+    }
+}
