@@ -26,6 +26,8 @@ namespace Game.Tests
 
         private static Hoop CurrentHoop() => Object.FindObjectsOfType<Hoop>().Single(h => h.references.netTrigger.enabled);
 
+        private static float[] PatrolHeights() => Enumerable.Range(0, 30).Select(_ => { Engine.Frame(0.1f); return CurrentHoop().transform.position.y; }).ToArray();
+
         private static Ball CurrentBall() => Object.FindObjectsOfType<Ball>().Single();
 
         private static void AssertEnd(string result)
@@ -113,7 +115,7 @@ namespace Game.Tests
         {
             Start("MovingHoopsGameMode");
             Do("tap", "wait 1");
-            float[] heights = Enumerable.Range(0, 30).Select(_ => { Engine.Frame(0.1f); return CurrentHoop().transform.position.y; }).ToArray();
+            float[] heights = PatrolHeights();
             Assert.All(heights, y => Assert.InRange(y, -0.51f, 5.01f));
             Assert.True(heights.Max() - heights.Min() > 4);
             Do("swish");
@@ -144,7 +146,7 @@ namespace Game.Tests
         {
             Start("MeteorJamWithMovingHoopsGameMode");
             Do("tap", "wait 1");
-            float[] heights = Enumerable.Range(0, 30).Select(_ => { Engine.Frame(0.1f); return CurrentHoop().transform.position.y; }).ToArray();
+            float[] heights = PatrolHeights();
             Assert.All(heights, y => Assert.InRange(y, -0.51f, 4.01f));
             Assert.True(heights.Max() - heights.Min() > 3);
             Do("tap", "tap", "swish");

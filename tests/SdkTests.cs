@@ -287,20 +287,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FailedInterstitialLoadIsFetchedAgainOneSecondLaterWhenOffline()
+        public void FailedRewardedVideoLoadIsFetchedAgainOneSecondLaterWhenOffline()
         {
             StartAds();
-            Func<int> fetches = () => MoPubAndroid.requests.Count(u => u == "i");
-            MoPubManager.OnInterstitialFailedEvent("i", "no fill");
+            Func<int> fetches = () => MoPubAndroid.requests.Count(u => u == "r");
+            MoPubManager.OnRewardedVideoFailedEvent("r", "no fill");
             Assert.Equal(2, fetches());
 
             Application.internetReachability = NetworkReachability.NotReachable;
-            MoPubManager.OnInterstitialFailedEvent("i", "offline");
+            MoPubManager.OnRewardedVideoFailedEvent("r", "offline");
             Engine.Frame(0.5f);
             Assert.Equal(2, fetches());
             Engine.Frame(0.6f);
             Assert.Equal(3, fetches());
-            Assert.True(DalmevanAds.IsInterstitialAvailable());
+            Assert.True(DalmevanAds.IsRewardedVideoAvailable());
         }
 
         [Fact]
