@@ -68,7 +68,7 @@ public static class SdkScene
         child.transform.SetParent(parent);
         if (x.HasValue)
         {
-            child.transform.position = new Vector3(x.Value, 1800);
+            child.transform.position = new Vector3(x.Value, 1800, 0);
             ((RectTransform)child.transform).sizeDelta = new Vector2(200, 120);
         }
         return child;
