@@ -204,6 +204,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Continue_NotOfferedWithoutAReadyVideo()
+        {
+            Start("NormalLikeGameMode");
+            MoPubAndroid.Reset();
+            Do("tap", "tap", "wait 11", "ground");
+            Assert.False(UI.rewardedVideoPanel.activeSelf);
+            AssertEnd("CHALLENGE FAILED");
+        }
+
+        [Fact]
         public void LeaveThenPlayAgain_AFreshModeWaitsForATap()
         {
             Start("NormalLikeGameMode");
