@@ -64,8 +64,7 @@ public static class SdkScene
     /// </summary>
     private static GameObject Child(Transform parent, string name, float? x = null)
     {
-        GameObject child = x.HasValue ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-        child.transform.SetParent(parent);
+        GameObject child = Scene.Make(name, parent);
         if (x.HasValue)
         {
             child.transform.position = new Vector3(x.Value, 1800, 0);

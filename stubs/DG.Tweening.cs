@@ -159,8 +159,13 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
+            return Add(FloatTweener(getter, setter, endValue, duration));
+        }
+
+        internal static Tweener FloatTweener(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
             float start = 0;
-            return Add(new Tweener(duration, () => start = getter(), t => setter(Mathf.LerpUnclamped(start, endValue, t))));
+            return new Tweener(duration, () => start = getter(), t => setter(Mathf.LerpUnclamped(start, endValue, t)));
         }
 
         public static Sequence Sequence() => Add(new Sequence());
@@ -205,15 +210,7 @@ namespace DG.Tweening
         }
 
         public static Tweener DOMoveX(this Transform target, float endValue, float duration)
-        {
-            float start = 0;
-            return On(target, new Tweener(duration, () => start = target.position.x, t =>
-            {
-                Vector3 p = target.position;
-                p.x = Mathf.LerpUnclamped(start, endValue, t);
-                target.position = p;
-            }));
-        }
+            => On(target, DOTween.FloatTweener(() => target.position.x, x => target.position = new Vector3(x, target.position.y, target.position.z), endValue, duration));
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
@@ -250,15 +247,7 @@ namespace DG.Tweening
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
-        {
-            float start = 0;
-            return On(target, new Tweener(duration, () => start = target.localScale.y, t =>
-            {
-                Vector3 s = target.localScale;
-                s.y = Mathf.LerpUnclamped(start, endValue, t);
-                target.localScale = s;
-            }));
-        }
+            => On(target, DOTween.FloatTweener(() => target.localScale.y, y => target.localScale = new Vector3(target.localScale.x, y, target.localScale.z), endValue, duration));
 
         /// <summary>Turns to the angles by the shortest way on each axis.</summary>
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)

@@ -111,17 +111,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => c).OfType<T>().FirstOrDefault();
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
@@ -151,11 +140,9 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public bool CompareTag(string value) => gameObject.CompareTag(value);
     }
@@ -287,8 +274,6 @@ namespace UnityEngine
             switch (_waitingOn)
             {
                 case WaitForSeconds _: return (_waitLeft -= Time.deltaTime) <= 0;
-                case WaitUntil w: return w.predicate();
-                case CustomYieldInstruction c: return !c.keepWaiting;
                 case AsyncOperation a: return a.isDone;
                 case Coroutine c: return c.done;
                 default: return true;
@@ -313,7 +298,6 @@ namespace UnityEngine
                 if (top.Current is IEnumerator nested) { _stack.Push(nested); continue; }
                 _waitingOn = top.Current;
                 if (_waitingOn is WaitForSeconds w) _waitLeft = w.seconds;
-                if (_waitingOn is WaitUntil u && u.predicate()) continue;
                 if (_waitingOn is AsyncOperation op && op.isDone) continue;
                 return;
             }
@@ -338,9 +322,9 @@ namespace UnityEngine
 
     public sealed class WaitUntil : CustomYieldInstruction
     {
-        internal readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
+        private readonly Func<bool> _predicate;
+        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting => !_predicate();
     }
 
     public class AsyncOperation : YieldInstruction
@@ -494,7 +478,6 @@ namespace UnityEngine
         /// </summary>
         internal static T Instantiate<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
         {
-            if (original is ScriptableObject) return (T)original.ShallowCopy();
             GameObject source = original is Component oc ? oc.gameObject : (GameObject)(Object)original;
             var map = new Dictionary<object, object>();
             GameObject copy = CopyTree(source, map);
@@ -512,7 +495,7 @@ namespace UnityEngine
             var transform = (Transform)Activator.CreateInstance(source.transform.GetType(), true);
             var copy = new GameObject(source.name, transform) { tag = source.tag };
             copy.SetActiveQuiet(source.activeSelf);
-            CopyFields(source.transform, transform, typeof(Transform));
+            CopyFields(source.transform, transform);
             map[source] = copy;
             map[source.transform] = transform;
             foreach (Component c in source.components.Where(c => !(c is Transform)))
@@ -532,7 +515,7 @@ namespace UnityEngine
             return copy;
         }
 
-        private static void CopyFields(Transform from, Transform to, Type upTo)
+        private static void CopyFields(Transform from, Transform to)
         {
             for (Type t = from.GetType(); t != null && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
