@@ -16,15 +16,17 @@ public static class Play
 
     public static int Main(string[] args)
     {
-        if (args.Length == 0)
+        int goal = 10;
+        float time = 0;
+        if (args.Length == 0 || (args.Length > 1 && !int.TryParse(args[1], out goal))
+            || (args.Length > 2 && !float.TryParse(args[2], NumberStyles.Float, CultureInfo.InvariantCulture, out time)))
         {
             Console.WriteLine("usage: MODE [GOAL] [TIME]");
             return 2;
         }
         try
         {
-            Scene.Build(args[0], args.Length > 1 ? int.Parse(args[1]) : 10,
-                args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : (float?)null);
+            Scene.Build(args[0], goal, args.Length > 2 ? time : (float?)null);
         }
         catch (ArgumentException e)
         {
@@ -68,12 +70,13 @@ public static class Play
                 Ball ball = net.GetComponentInParent<Ball>();
                 if (!ball)
                     return "no ball in play";
-                foreach (Hoop hoop in UnityEngine.Object.FindObjectsOfType<Hoop>())
-                {
-                    if (words[0] == "rim")
-                        hoop.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(ball.GetComponent<Collider2D>()));
-                    hoop.gameObject.SendMessage("OnTriggerEnter2D", net);
-                }
+                // The current hoop: the one not leaving, whose border collider is still enabled.
+                Hoop hoop = UnityEngine.Object.FindObjectsOfType<Hoop>().FirstOrDefault(h => h.references.borderCollider.enabled);
+                if (!hoop)
+                    return "no hoop in play";
+                if (words[0] == "rim")
+                    hoop.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(ball.GetComponent<Collider2D>()));
+                hoop.gameObject.SendMessage("OnTriggerEnter2D", net);
                 break;
             case "ground":
                 Collider2D ground = UnityEngine.Object.FindObjectsOfType<Collider2D>().First(c => c.CompareTag("Ground"));
@@ -81,7 +84,7 @@ public static class Play
                     b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(ground));
                 break;
             case "wait":
-                if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) || seconds < 0)
+                if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) || !float.IsFinite(seconds) || seconds < 0)
                     return "wait takes a number of seconds";
                 Engine.Run(seconds);
                 return null;

@@ -90,7 +90,9 @@ public static class Scene
         r.cameraTransform = camera;
 
         r.readyPanel = Panel("Ready Panel", canvas, true);
-        Label("Tap To Play", r.readyPanel.transform, "TAP TO PLAY", 600);
+        r.tapToPlayButton = MakeButton("tap-to-play", r.readyPanel.transform, new Vector2(540, 960));
+        ((RectTransform)r.tapToPlayButton.transform).sizeDelta = new Vector2(1080, 1920);
+        Label("Tap To Play", r.tapToPlayButton.transform, "TAP TO PLAY", 600);
 
         r.gamePanel = Panel("Game Panel", canvas, false);
         r.scoreText = Label("Score", r.gamePanel.transform, "0", 1600).GetComponent<Text>();
@@ -130,7 +132,6 @@ public static class Scene
         hoop.references.rimCollider = Make("Rim", hoopObject.transform, typeof(Collider2D)).GetComponent<Collider2D>();
         hoop.references.borderCollider = Make("Border", hoopObject.transform, typeof(Collider2D)).GetComponent<Collider2D>();
         hoop.references.netTrigger = Make("Net", hoopObject.transform, typeof(Collider2D)).GetComponent<Collider2D>();
-        hoop.references.netTrigger.isTrigger = true;
         hoop.references.netJoints = new[] { Make("Net Joint", hoopObject.transform, typeof(Rigidbody2D)).GetComponent<Rigidbody2D>() };
         hoop.references.fire = Hidden("Fire", hoopObject.transform);
         hoop.references.swish = Hidden("Swish", hoopObject.transform);

@@ -60,14 +60,14 @@ public static class SdkScene
 
     /// <summary>
     /// A child object, made before its components so that they wake with the root; with x, a
-    /// 200x120 touch area centred at (x, 1800) on screen.
+    /// 200x120 touch area centred at (x, 1100) on screen, where no game button is.
     /// </summary>
     private static GameObject Child(Transform parent, string name, float? x = null)
     {
         GameObject child = Scene.Make(name, parent);
         if (x.HasValue)
         {
-            child.transform.position = new Vector3(x.Value, 1800, 0);
+            child.transform.position = new Vector3(x.Value, 1100, 0);
             ((RectTransform)child.transform).sizeDelta = new Vector2(200, 120);
         }
         return child;

@@ -65,7 +65,7 @@ public class Ball : MonoBehaviour
 
     void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.gameObject.CompareTag("Ground") && GameManager.instance.CurrentMode)
+        if (collision.gameObject.CompareTag("Ground"))
             GameManager.instance.CurrentMode.OnTouchGround(this);
     }
 }

@@ -3,16 +3,14 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// The start: creates the current challenge's mode, starts the run on a tap on the playfield, and
-/// gives a fresh mode for each new run.
+/// The start: creates the current challenge's mode, and gives a fresh mode for each new run. The
+/// ready screen's button starts the run.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
     public static GameManager instance;
 
     public GameMode CurrentMode { get; private set; }
-
-    private bool runStarted;
 
     void Awake()
     {
@@ -22,18 +20,6 @@ public class GameManager : MonoBehaviour
     void Start()
     {
         StartMode();
-    }
-
-    /// <summary>
-    /// Read after the modes' Update, so the tap that starts a run is not also taken as a bounce.
-    /// </summary>
-    void LateUpdate()
-    {
-        if (!runStarted && CurrentMode && Input.GetMouseButtonDown(0) && !IsPointerOverUIObject(Input.mousePosition))
-        {
-            runStarted = true;
-            CurrentMode.GameStart();
-        }
     }
 
     public void PlayAgain()
@@ -56,6 +42,5 @@ public class GameManager : MonoBehaviour
         ChallengeManager.instance.CurrentChallenge.ResetPoints();
         CurrentMode = Instantiate(ChallengeManager.instance.CurrentChallenge.mode);
         CurrentMode.InitMode();
-        runStarted = false;
     }
 }

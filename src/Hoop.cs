@@ -88,7 +88,7 @@ public class Hoop : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (scored || hoopCollider == null || other != hoopCollider || !references.netTrigger.enabled)
+        if (scored || other != hoopCollider || !references.netTrigger.enabled)
             return;
 
         scored = true;

@@ -46,7 +46,7 @@ public class HoopsManager : MonoBehaviour
 
     private Hoop GetNext(List<Hoop> pool, Hoop prefab)
     {
-        Hoop hoop = pool.Find(h => h && !h.IsHoopActive);
+        Hoop hoop = pool.Find(h => !h.IsHoopActive);
         if (hoop == null)
         {
             hoop = Instantiate(prefab, transform);

@@ -34,6 +34,7 @@ public class UIManager : MonoBehaviour
         public GameObject rewardedVideoPanel;
 
         [Header("Buttons")]
+        public Button tapToPlayButton;
         public Button exitButton;
         public Button playButton;
         public Button playAgainButton;
@@ -52,6 +53,7 @@ public class UIManager : MonoBehaviour
     {
         instance = this;
 
+        references.tapToPlayButton.onClick.AddListener(() => GameManager.instance.CurrentMode.GameStart());
         references.exitButton.onClick.AddListener(() => GameManager.instance.CurrentMode.GameExit());
         references.playButton.onClick.AddListener(PlayAgain);
         references.playAgainButton.onClick.AddListener(PlayAgain);
@@ -70,7 +72,7 @@ public class UIManager : MonoBehaviour
 
     public void SetTimer(float time, float max)
     {
-        references.timerBar.fillAmount = max > 0 ? time / max : 0;
+        references.timerBar.fillAmount = time / max;
     }
 
     public void SetChainPerfect(int chain)
@@ -131,6 +133,7 @@ public class UIManager : MonoBehaviour
         references.menuPanel.SetActive(false);
         references.endPanel.SetActive(false);
         references.gamePanel.SetActive(true);
+        references.exitButton.gameObject.SetActive(true);
     }
 
     public void InitBurn()
@@ -149,6 +152,7 @@ public class UIManager : MonoBehaviour
     public void ChallengeEnd(bool valid)
     {
         references.rewardedVideoPanel.SetActive(false);
+        references.exitButton.gameObject.SetActive(false);
         references.endText.text = valid ? "CHALLENGE COMPLETE" : "CHALLENGE FAILED";
         references.endPanel.SetActive(true);
     }
@@ -156,6 +160,7 @@ public class UIManager : MonoBehaviour
     public void ShowRewardedVideoPrompt()
     {
         references.rewardedVideoPanel.SetActive(true);
+        references.exitButton.gameObject.SetActive(false);
     }
 
     private void WatchRewardedVideo()
@@ -163,6 +168,7 @@ public class UIManager : MonoBehaviour
         references.rewardedVideoPanel.SetActive(false);
         AdManager.ShowRewardedVideo(rewarded =>
         {
+            references.exitButton.gameObject.SetActive(rewarded);
             if (rewarded)
                 GameManager.instance.CurrentMode.OnAcceptRewardedVideo();
             else

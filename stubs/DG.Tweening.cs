@@ -24,24 +24,12 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
         internal Transform target;
-        internal bool killed, started, nested;
+        internal bool killed, started;
 
         internal abstract float Duration { get; }
         internal virtual void Startup() { }
         /// <summary>Sets the tweened value for a time inside one loop.</summary>
         internal abstract void Goto(float time, bool restarted);
-
-        public void Kill(bool complete = false)
-        {
-            if (killed) return;
-            if (complete)
-            {
-                if (!started) { started = true; Startup(); }
-                Goto(Duration, false);
-                onComplete?.Invoke();
-            }
-            killed = true;
-        }
 
         internal void Step(float deltaTime)
         {
@@ -115,7 +103,6 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t)
         {
-            t.nested = true;
             DOTween.active.Remove(t);
             _items.Add((_duration, t, null));
             _duration += t.Duration;
@@ -191,6 +178,22 @@ namespace DG.Tweening
         }
 
         internal static void KillAll() => active.Clear();
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Does nothing on a null or killed tween.</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || t.killed) return;
+            if (complete)
+            {
+                if (!t.started) { t.started = true; t.Startup(); }
+                t.Goto(t.Duration, false);
+                t.onComplete?.Invoke();
+            }
+            t.killed = true;
+        }
     }
 
     public static class TweenSettingsExtensions

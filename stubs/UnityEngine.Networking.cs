@@ -92,8 +92,10 @@ namespace UnityEngine.Networking
                     }
                     foreach (KeyValuePair<string, string> header in _headers)
                     {
-                        if (message.Headers.TryAddWithoutValidation(header.Key, header.Value) || message.Content == null)
+                        if (message.Headers.TryAddWithoutValidation(header.Key, header.Value))
                             continue;
+                        // A content header, such as Content-Type, goes on the body; a GET has an empty one.
+                        message.Content ??= new ByteArrayContent(Array.Empty<byte>());
                         message.Content.Headers.Remove(header.Key);
                         message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }

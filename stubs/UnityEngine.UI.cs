@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> _listeners;
 
         public void AddListener(UnityAction call) => (_listeners ??= new List<UnityAction>()).Add(call);
-        public void RemoveListener(UnityAction call) => _listeners?.Remove(call);
         public void Invoke() { foreach (UnityAction a in _listeners?.ToArray() ?? new UnityAction[0]) a(); }
     }
 
@@ -27,7 +26,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> _listeners;
 
         public void AddListener(UnityAction<T0> call) => (_listeners ??= new List<UnityAction<T0>>()).Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _listeners?.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in _listeners?.ToArray() ?? new UnityAction<T0>[0]) a(arg0); }
     }
 }

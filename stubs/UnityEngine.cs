@@ -62,8 +62,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -84,7 +82,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -94,7 +91,6 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             _activeSelf = value;
             if (!was && activeInHierarchy) Engine.Activate(this);
-            else if (was && !activeInHierarchy) Engine.Deactivate(this);
         }
 
         internal void SetActiveQuiet(bool value) => _activeSelf = value;
@@ -149,21 +145,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool _enabled = true;
+        public bool enabled { get; set; } = true;
 
-        public bool enabled
-        {
-            get => _enabled;
-            set
-            {
-                if (_enabled == value) return;
-                _enabled = value;
-                if (this is MonoBehaviour m && gameObject.activeInHierarchy && m.awoken)
-                    Engine.Call(m, value ? "OnEnable" : "OnDisable");
-            }
-        }
-
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -208,7 +192,6 @@ namespace UnityEngine
                 rotation = rot;
             }
             if (!wasActive && gameObject.activeInHierarchy) Engine.Activate(gameObject);
-            else if (wasActive && !gameObject.activeInHierarchy) Engine.Deactivate(gameObject);
         }
 
         public Vector3 position
@@ -275,7 +258,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return (_waitLeft -= Time.deltaTime) <= 0;
                 case AsyncOperation a: return a.isDone;
-                case Coroutine c: return c.done;
                 default: return true;
             }
         }
@@ -404,22 +386,15 @@ namespace UnityEngine
 
         internal static void Invoke(object target, MethodInfo m, object[] args)
         {
-            try
-            {
-                object result = m.Invoke(target, args);
-                if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
-            }
+            try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         internal static void Wake(MonoBehaviour m)
         {
-            if (!m.awoken)
-            {
-                m.awoken = true;
-                Call(m, "Awake");
-            }
-            if (m && m.enabled && m.gameObject.activeInHierarchy) Call(m, "OnEnable");
+            if (m.awoken) return;
+            m.awoken = true;
+            Call(m, "Awake");
         }
 
         internal static void Activate(GameObject g)
@@ -430,14 +405,6 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) Activate(child.gameObject);
         }
 
-        internal static void Deactivate(GameObject g)
-        {
-            foreach (MonoBehaviour m in g.components.OfType<MonoBehaviour>().ToArray())
-                if (m.awoken && m.enabled) Call(m, "OnDisable");
-            foreach (Transform child in g.transform.children.ToArray())
-                if (child.gameObject.activeSelf) Deactivate(child.gameObject);
-        }
-
         private static void DestroyPending()
         {
             while (pendingDestroy.Count > 0)
@@ -445,15 +412,7 @@ namespace UnityEngine
                 Object[] batch = pendingDestroy.ToArray();
                 pendingDestroy.Clear();
                 foreach (Object o in batch)
-                {
                     if (o is GameObject g) DestroyTree(g, true);
-                    else if (o is Component c && c)
-                    {
-                        if (c is MonoBehaviour m && m.awoken) Call(m, "OnDestroy");
-                        c.gameObject.components.Remove(c);
-                        c.destroyed = true;
-                    }
-                }
             }
         }
 
@@ -461,11 +420,7 @@ namespace UnityEngine
         {
             if (!g) return;
             foreach (Transform child in g.transform.children.ToArray()) DestroyTree(child.gameObject, false);
-            foreach (Component c in g.components)
-            {
-                if (c is MonoBehaviour m && m.awoken) Call(m, "OnDestroy");
-                c.destroyed = true;
-            }
+            foreach (Component c in g.components) c.destroyed = true;
             if (detach) g.transform.parent?.children.Remove(g.transform);
             g.destroyed = true;
             objects.Remove(g);
@@ -526,7 +481,7 @@ namespace UnityEngine
         {
             for (Type t = target.GetType(); t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(target, f.IsNotSerialized ? (f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null) : CopyValue(f.GetValue(target), map));
+                    f.SetValue(target, CopyValue(f.GetValue(target), map));
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)
@@ -539,10 +494,6 @@ namespace UnityEngine
                     var array = (Array)a.Clone();
                     for (int i = 0; i < array.Length; i++) array.SetValue(CopyValue(array.GetValue(i), map), i);
                     return array;
-                case IList l when value.GetType().IsGenericType:
-                    var list = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (object item in l) list.Add(CopyValue(item, map));
-                    return list;
             }
             Type type = value.GetType();
             if (type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate))
@@ -662,24 +613,21 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force, Impulse }
 
+    /// <summary>A body of mass 1.</summary>
     public class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public Vector2 velocity;
-        public float mass = 1;
 
-        /// <summary>Changes the velocity; a kinematic or static body takes no force.</summary>
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        /// <summary>An impulse changes the velocity; a kinematic or static body takes no force.</summary>
+        public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
-            velocity += (mode == ForceMode2D.Impulse ? force : force * Time.deltaTime) / mass;
+            velocity += force;
         }
     }
 
-    public class Collider2D : Behaviour
-    {
-        public bool isTrigger;
-    }
+    public class Collider2D : Behaviour { }
 
     public class Collision2D
     {

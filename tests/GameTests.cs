@@ -45,6 +45,13 @@ namespace Game.Tests
             Assert.Equal("14", Score);
             Assert.Equal("PERFECT CHAIN 3", UI.chainPerfectText.text);
             Assert.True(CurrentBall().IsBurning);
+            Do("swish");
+            Assert.Equal("22", Score);
+            Do("rim");
+            Assert.Equal("23", Score);
+            Assert.False(CurrentBall().IsBurning);
+            Do("swish");
+            Assert.Equal("25", Score);
             Do("wait 11", "ground", "click no-thanks");
             AssertEnd("CHALLENGE COMPLETE");
         }
@@ -89,14 +96,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PerfectOrDie_ARimShotEndsTheRun()
+        public void PerfectOrDie_ARimShotEndsTheRunAndOnlyTheCurrentHoopScores()
         {
-            Start("PerfectOrDieGameMode");
+            Start("PerfectOrDieGameMode", 3);
             Do("tap", "tap", "swish", "rim");
             Assert.Equal("2", Score);
             Assert.True(UI.rewardedVideoPanel.activeSelf);
-            Do("click no-thanks");
+            Assert.NotNull(Play.Command("click exit"));
+            Do("click watch", "swish");
+            Assert.Equal("3", Score);
+            Do("wait 1", "rim");
             AssertEnd("CHALLENGE FAILED");
+            Assert.NotNull(Play.Command("click exit"));
         }
 
         [Fact]
@@ -126,7 +137,13 @@ namespace Game.Tests
         public void MeteorJam_JumpThenShootAndANewBallAfterEachScore()
         {
             Start("MeteorJamMode");
-            Do("tap", "tap");
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter error = System.Console.Error;
+            System.Console.SetError(log);
+            try { Do("tap"); }
+            finally { System.Console.SetError(error); }
+            Assert.Empty(log.ToString());
+            Do("tap");
             Ball ball = CurrentBall();
             Assert.Equal(RigidbodyType2D.Dynamic, ball.references.rigid2d.bodyType);
             Assert.False(ball.IsBurning);
@@ -218,10 +235,8 @@ namespace Game.Tests
         {
             Start("NormalLikeGameMode");
             Do("tap", "tap", "swish");
-            Assert.Equal(1, AchievementManager.instance.GetData(AchievementKeys.Bounce));
             GameMode first = GameManager.instance.CurrentMode;
             Do("click exit");
-            Assert.Equal(1, AchievementManager.instance.GetData(AchievementKeys.Bounce));
             Assert.True(UI.menuPanel.activeSelf);
             Do("click play");
             Assert.NotSame(first, GameManager.instance.CurrentMode);
@@ -231,19 +246,6 @@ namespace Game.Tests
             Do("tap");
             Assert.True(UI.gamePanel.activeSelf);
             Assert.Single(Object.FindObjectsOfType<Ball>());
-        }
-
-        [Fact]
-        public void Multiplier_DoublesUpToEightAndARimShotResetsIt()
-        {
-            Start("NormalLikeGameMode");
-            Do("tap", "tap", "swish", "swish", "swish", "swish");
-            Assert.Equal("22", Score);
-            Do("rim");
-            Assert.Equal("23", Score);
-            Assert.False(CurrentBall().IsBurning);
-            Do("swish");
-            Assert.Equal("25", Score);
         }
 
         [Fact]

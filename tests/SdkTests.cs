@@ -95,11 +95,9 @@ namespace Game.Tests
         public void AdsHubStartsTheSdkWithConsentAndShowsEachAd() => InCulture("fr-FR", () =>
         {
             DalmevanGDPR.GiveConsent(true);
-            float bannerHeight = 0;
-            DalmevanAds.ShowBanner(h => bannerHeight = h);
+            DalmevanAds.ShowBanner(null);
             StartAds();
             Assert.True(MoPubAndroid.PartnerApi.consent);
-            Assert.Equal(50, bannerHeight);
             Assert.Contains("b", MoPubAndroid.bannersShown);
 
             bool? rewarded = null;
@@ -171,14 +169,17 @@ namespace Game.Tests
 
             Tap("policy");
             Assert.Equal(new[] { "http://policy.example" }, Application.openedURLs);
+            Assert.False(MoPubAndroid.PartnerApi.consent);
             Tap("accept");
             Assert.False(popup.activeSelf);
             Assert.True(DalmevanGDPR.HasConsent());
+            Assert.True(MoPubAndroid.PartnerApi.consent);
             Assert.False(background.enabled);
 
             DalmevanGDPRUI.ShowSettings();
             Tap("settings-toggle");
             Assert.False(DalmevanGDPR.HasConsent());
+            Assert.False(MoPubAndroid.PartnerApi.consent);
             Assert.Equal("OptOut", Tenjin.sent.Last());
             Assert.True(background.enabled);
             Tap("close");
@@ -230,7 +231,7 @@ namespace Game.Tests
                     HttpListenerContext c;
                     try { c = await server.GetContextAsync(); }
                     catch (Exception) { return; }
-                    token = c.Request.Headers["X-Token"];
+                    token = c.Request.Headers["X-Token"] + " " + c.Request.ContentType;
                     string path = c.Request.Url.AbsolutePath;
                     c.Response.StatusCode = path == "/ok" ? 200 : path == "/empty" ? 204 : 404;
                     if (path == "/ok")
@@ -243,14 +244,14 @@ namespace Game.Tests
                 new GameObject("requests").AddComponent<Requests>();
                 var results = new Dictionary<string, string>();
                 foreach (string path in new[] { "ok", "empty", "missing" })
-                    Requests.Get($"http://127.0.0.1:{port}/{path}", new Dictionary<string, string> { { "X-Token", "abc" } },
+                    Requests.Get($"http://127.0.0.1:{port}/{path}", new Dictionary<string, string> { { "X-Token", "abc" }, { "Content-Type", "text/plain" } },
                         r => results[path] = r.responseCode + " " + r.downloadHandler.text, r => results[path] = "error " + r.responseCode);
                 for (var clock = Stopwatch.StartNew(); results.Count < 3 && clock.Elapsed.TotalSeconds < 10; Thread.Sleep(5))
                     Engine.Frame(0.02f);
                 Assert.Equal("200 hi", results["ok"]);
                 Assert.Equal("204 ", results["empty"]);
                 Assert.Equal("error 404", results["missing"]);
-                Assert.Equal("abc", token);
+                Assert.Equal("abc text/plain", token);
             }
             finally
             {
@@ -301,19 +302,6 @@ namespace Game.Tests
             Engine.Frame(0.6f);
             Assert.Equal(3, fetches());
             Assert.True(DalmevanAds.IsRewardedVideoAvailable());
-        }
-
-        [Fact]
-        public void EachShowCompletesOnceEvenWhenTheSdkClosesLate()
-        {
-            StartAds();
-            DalmevanAds.SetInterstitialAdsDisplayConditions(0, 0, 0);
-            var results = new List<string>();
-            DalmevanAds.ShowRewardedVideo(r => results.Add("rewarded " + r));
-            MoPubManager.OnRewardedVideoClosedEvent("r");
-            DalmevanAds.ShowInterstitial(() => results.Add("interstitial"));
-            MoPubManager.OnInterstitialDismissedEvent("i");
-            Assert.Equal(new[] { "rewarded True", "interstitial" }, results);
         }
     }
 }

@@ -11,7 +11,6 @@ namespace Dalmevan.Sauce.Internal
     /// </summary>
     public class DalmevanSauceBehaviour : MonoBehaviour
     {
-        private const string TAG = "DalmevanSauceBehaviour";
         private static DalmevanSauceBehaviour _instance;
 
         public AdUnits adUnits;
@@ -29,16 +28,10 @@ namespace Dalmevan.Sauce.Internal
         }
 
         /// <summary>
-        /// Runs action after the delay, on a coroutine of the instance; dropped when there is none.
+        /// Runs action after the delay, on a coroutine of the instance.
         /// </summary>
         public static void InvokeAfter(System.Action action, float seconds)
         {
-            if (_instance == null)
-            {
-                DalmevanLog.Log(TAG, "No instance, dropping a call delayed by " + seconds + "s");
-                return;
-            }
-
             _instance.StartCoroutine(InvokeAfterCoroutine(action, seconds));
         }
 

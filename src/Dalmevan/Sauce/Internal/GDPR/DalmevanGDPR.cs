@@ -45,14 +45,7 @@ namespace Dalmevan.Sauce.Internal.GDPR
             if (culture.IsNeutralCulture || string.IsNullOrEmpty(culture.Name))
                 return false;
 
-            try
-            {
-                return GdprRegions.Contains(new RegionInfo(culture.Name).TwoLetterISORegionName);
-            }
-            catch (System.ArgumentException)
-            {
-                return false;
-            }
+            return GdprRegions.Contains(new RegionInfo(culture.Name).TwoLetterISORegionName);
         }
 
         public static bool HasConsent()
@@ -66,6 +59,14 @@ namespace Dalmevan.Sauce.Internal.GDPR
             PlayerPrefs.SetInt(ConsentKey, value ? 1 : 0);
             PlayerPrefs.Save();
             TenjinWrapper.SetConsent(value);
+            // As DalmevanAds.Start does at start, the ad SDK gets the answer where GDPR applies.
+            if (IsGdprApplicable() && MoPubAndroid.IsSdkInitialized)
+            {
+                if (value)
+                    MoPubAndroid.PartnerApi.GrantConsent();
+                else
+                    MoPubAndroid.PartnerApi.RevokeConsent();
+            }
         }
 
         public static void Accept()
