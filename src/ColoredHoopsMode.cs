@@ -48,6 +48,7 @@ public class ColoredHoopsMode : GameMode
 
         // Init ui
         perfectChain = 0;
+        multiplier = 0;
         UIManager.instance.SetChainPerfect(perfectChain);
 
         // A negative challenge time means untimed: drain stops and timerStart becomes
@@ -60,7 +61,10 @@ public class ColoredHoopsMode : GameMode
             timerStart = int.MaxValue;
         }
         else
+        {
+            timerSpeedMultiplier = 1;
             timerStart = ChallengeManager.instance.CurrentChallenge.Time;
+        }
 
         SetTimer(timerStart);
         SetScore(0);
@@ -110,8 +114,11 @@ public class ColoredHoopsMode : GameMode
 
         UIManager.instance.InitBurn();
         HoopsManager.instance.ResetPool();
-        currentHoop.transform.DOKill();
-        RemoveHoop(currentHoop);
+        if (currentHoop)
+        {
+            currentHoop.transform.DOKill();
+            RemoveHoop(currentHoop);
+        }
         if (currentBall != null)
         {
 

@@ -57,6 +57,8 @@ public class CutTheRopeMode : GameMode
         SetDirection(DIRECTION_RIGHT);
         hasGameStarted = false;
         isGameOver = false;
+        isOvertime = false;
+        isAskingRewardedVideo = false;
 
         currentBallParameters = InventoryManager.instance.CurrentBallParameters;
         references.help.SetActive(true);
@@ -85,8 +87,11 @@ public class CutTheRopeMode : GameMode
         UIManager.instance.InitBurn();
 
         HoopsManager.instance.ResetPool();
-        currentHoop.transform.DOKill(false);
-        RemoveHoop(currentHoop);
+        if (currentHoop)
+        {
+            currentHoop.transform.DOKill(false);
+            RemoveHoop(currentHoop);
+        }
 
         if (currentBall != null)
         {
@@ -167,8 +172,8 @@ public class CutTheRopeMode : GameMode
         HoopsManager.instance.HoopNetCollider.transform.localScale = Vector3.one;
 
         // First swing goes from rest to -50 degrees in 0.5 s. Then it loops -50 to +50 to -50, 1 s
-        // per half, with no end until ReleaseBall kills it.
-        references.ballStartPosition.DORotate(new Vector3(0, 0, -50f), 0.5f).SetEase(Ease.OutSine).OnComplete(() =>
+        // per half, with no end until ReleaseBall kills it, or kills the first swing before then.
+        pendulumTween = references.ballStartPosition.DORotate(new Vector3(0, 0, -50f), 0.5f).SetEase(Ease.OutSine).OnComplete(() =>
         {
             pendulumTween = DOTween.Sequence()
                 .Append(references.ballStartPosition.DORotate(new Vector3(0, 0, 50f), 1f).SetEase(Ease.InOutSine))

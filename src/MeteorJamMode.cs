@@ -62,6 +62,8 @@ public class MeteorJamMode : GameMode
         SetDirection(DIRECTION_RIGHT);
         hasGameStarted = false;
         isGameOver = false;
+        isOvertime = false;
+        isAskingRewardedVideo = false;
 
         currentBallParameters = InventoryManager.instance.CurrentBallParameters;
         references.help.SetActive(true);
@@ -276,9 +278,12 @@ public class MeteorJamMode : GameMode
         UIManager.instance.InitBurn();
 
         HoopsManager.instance.ResetPool();
-        // Stop the hoop's tweens before RemoveHoop starts its exit slide.
-        currentHoop.transform.DOKill(false);
-        RemoveHoop(currentHoop);
+        if (currentHoop)
+        {
+            // Stop the hoop's tweens before RemoveHoop starts its exit slide.
+            currentHoop.transform.DOKill(false);
+            RemoveHoop(currentHoop);
+        }
 
         if (currentBall != null)
         {

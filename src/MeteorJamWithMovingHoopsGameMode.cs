@@ -95,6 +95,8 @@ public class MeteorJamWithMovingHoopsGameMode : MeteorJamMode {
         {
             pathTween.Kill();
         }
+        // A slide-in still running is killed too, so its completion starts no patrol on this hoop.
+        hoop.transform.DOKill();
 
         // The side is read from the current x, so a hoop keeps exiting to its own edge even after
         // the direction changes.

@@ -96,6 +96,8 @@ public class MovingHoopsGameMode : NormalLikeWithoutMultGameMode {
         {
             pathTween.Kill();
         }
+        // A slide-in still running is killed too, so its completion starts no patrol on this hoop.
+        hoop.transform.DOKill();
 
         // The exit side comes from the hoop's x, not from `direction`, which has already flipped
         // on scoring.

@@ -83,6 +83,7 @@ public class NormalLikeGameMode : GameMode
 
         // reset perfect chain
         perfectChain = 0;
+        multiplier = 0;
 
         UIManager.instance.SetChainPerfect(perfectChain);
 
@@ -98,6 +99,7 @@ public class NormalLikeGameMode : GameMode
             UIManager.instance.references.timerBarContainer.gameObject.SetActive(false);
             timerStart = int.MaxValue;
         } else {
+            timerSpeedMultiplier = 1;
             timerStart = ChallengeManager.instance.CurrentChallenge.Time;
             UIManager.instance.references.timerBarContainer.gameObject.SetActive(true);
         }
@@ -110,6 +112,8 @@ public class NormalLikeGameMode : GameMode
         isGameOver = false;
         hasGameStarted = false;
         hasBounce = false;
+        isOvertime = false;
+        isAskingRewardedVideo = false;
 
         // choose ball
         if(ChallengeManager.instance.CurrentChallenge.challengeSpecialBall != null)
@@ -415,7 +419,7 @@ public class NormalLikeGameMode : GameMode
 
         // Respawn ball
         currentBall = (Ball) GameObject.Instantiate(
-            InventoryManager.instance.CurrentBallParameters.Prefab, 
+            currentBallParameters.Prefab, 
             references.ballStartPosition.position,
             references.ballStartPosition.rotation
         );

@@ -31,6 +31,12 @@ public class ParticleSeek : MonoBehaviour {
             Vector3 dir = (target.position - particleWorldPos).normalized;
             // Force is a per-second rate; force 10 at 0.02 s adds 0.2 per frame.
             Vector3 vel = dir * force * Time.deltaTime;
+            // The velocity is kept in the simulation space, like the position.
+            if (ps.main.simulationSpace == ParticleSystemSimulationSpace.Local) {
+                vel = transform.InverseTransformVector(vel);
+            } else if (ps.main.simulationSpace == ParticleSystemSimulationSpace.Custom) {
+                vel = ps.main.customSimulationSpace.InverseTransformVector(vel);
+            }
             particle.velocity += vel;
             
             // Particle is a struct; the edited copy must be stored back or the change is lost.

@@ -74,6 +74,11 @@ namespace UnityEngine.Networking
             _headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
+        /// <summary>The response is released as soon as it is read; nothing else is held.</summary>
+        public void Dispose()
+        {
+        }
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             return new UnityWebRequestAsyncOperation(Send());

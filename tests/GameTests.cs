@@ -30,6 +30,14 @@ namespace Game.Tests
 
         private static Ball CurrentBall() => Object.FindObjectsOfType<Ball>().Single();
 
+        /// <summary>The same mode initialised and started again, as a restart would.</summary>
+        private static void Restart()
+        {
+            GameMode mode = GameManager.instance.CurrentMode;
+            mode.InitMode();
+            mode.GameStart();
+        }
+
         private static void AssertEnd(string result)
         {
             Assert.True(UI.endPanel.activeSelf);
@@ -54,6 +62,13 @@ namespace Game.Tests
             Assert.Equal("25", Score);
             Do("wait 11", "ground", "click no-thanks");
             AssertEnd("CHALLENGE COMPLETE");
+
+            // Started again, the multiplier and the continue are fresh.
+            Restart();
+            Do("wait 1", "tap", "swish");
+            Assert.Equal("2", Score);
+            Do("wait 11", "ground");
+            Assert.True(UI.rewardedVideoPanel.activeSelf);
         }
 
         [Fact]
@@ -156,6 +171,13 @@ namespace Game.Tests
             Assert.Equal(RigidbodyType2D.Kinematic, CurrentBall().references.rigid2d.bodyType);
             Do("ground", "tap", "tap", "ground", "wait 1");
             Assert.True(UI.rewardedVideoPanel.activeSelf);
+            Do("click watch", "wait 1", "tap", "tap", "ground", "wait 1");
+            AssertEnd("CHALLENGE FAILED");
+
+            // Started again, a miss offers the continue once more.
+            Restart();
+            Do("tap", "tap", "ground", "wait 1");
+            Assert.True(UI.rewardedVideoPanel.activeSelf);
         }
 
         [Fact]
@@ -174,7 +196,12 @@ namespace Game.Tests
         public void ColoredHoops_TimerWaitsForAPointAndTheGroundEndsAtOnce()
         {
             Start("ColoredHoopsMode", 3);
-            Do("tap", "tap", "wait 2");
+            // Leaving before the first hoop slides in still opens the menu.
+            Input.Touch(Scene.Playfield);
+            Engine.Run(2f / 60);
+            Do("click exit");
+            Assert.True(UI.menuPanel.activeSelf);
+            Do("click play", "tap", "tap", "wait 2");
             Assert.Equal(1f, UI.timerBar.fillAmount);
             Do("swish", "rim");
             Assert.Equal("3", Score);
@@ -200,12 +227,25 @@ namespace Game.Tests
             Assert.Equal("1", Score);
             Do("wait 1", "tap", "ground", "wait 1");
             Assert.True(UI.rewardedVideoPanel.activeSelf);
+
+            // Released during its first swing, the new ball leaves the rope's pivot at rest.
+            Do("click watch", "tap", "wait 1");
+            Transform pivot = ((CutTheRopeMode)GameManager.instance.CurrentMode).references.ballStartPosition;
+            Vector3 angles = pivot.eulerAngles;
+            Do("wait 0.3");
+            Assert.Equal(angles, pivot.eulerAngles);
         }
 
         [Fact]
         public void Continue_WatchGivesANewBallAndOvertimeOnce()
         {
             Start("NormalLikeGameMode");
+            Ball prefab = InventoryManager.instance.CurrentBallParameters.Prefab;
+            Ball special = Object.Instantiate(prefab, prefab.transform.parent);
+            special.name = "Special Ball";
+            ChallengeManager.instance.CurrentChallenge.challengeSpecialBall = ScriptableObject.CreateInstance<BallParameters>();
+            ChallengeManager.instance.CurrentChallenge.challengeSpecialBall.Prefab = special;
+            GameManager.instance.PlayAgain();
             Do("tap", "tap", "ground");
             Assert.False(UI.rewardedVideoPanel.activeSelf);
             Do("wait 11");
@@ -215,6 +255,7 @@ namespace Game.Tests
             Assert.False(UI.timeOut.activeSelf);
             Assert.True(UI.timerBar.fillAmount > 0.9f);
             Assert.NotSame(first, CurrentBall());
+            Assert.Equal("Special Ball(Clone)", CurrentBall().name);
             Do("wait 11", "ground");
             Assert.False(UI.rewardedVideoPanel.activeSelf);
             AssertEnd("CHALLENGE FAILED");
@@ -273,6 +314,12 @@ namespace Game.Tests
             Do("tap", "tap", "wait 30");
             Assert.False(UI.timerBarContainer.gameObject.activeSelf);
             Assert.False(UI.timeOut.activeSelf);
+
+            // The same mode started again with a fixed time drains it.
+            ChallengeManager.instance.CurrentChallenge.Time = 5;
+            Restart();
+            Do("tap", "wait 2");
+            Assert.Equal(0.5f, UI.timerBar.fillAmount, 2);
 
             Start("NormalLikeGameMode", 10, 5);
             Do("tap", "tap", "wait 2");

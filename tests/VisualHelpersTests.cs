@@ -81,12 +81,13 @@ namespace Game.Tests
         {
             Engine.Reset();
             // Local (1,0,0) scaled by 2, turned 90 deg about z, moved by (10,0,0): world (10,2,0).
+            // The world pull (0.12,0.16) is added in local space: turned back and halved.
             var ps = Seeker(new Vector3(13, 6, 0), new Vector3(1, 0, 0), Vector3.zero);
             var main = ps.main; main.simulationSpace = ParticleSystemSimulationSpace.Local;
             ps.transform.position = new Vector3(10, 0, 0);
             ps.transform.rotation = Quaternion.Euler(0, 0, 90);
             ps.transform.localScale = Vector3.one * 2;
-            Near(new Vector3(0.12f, 0.16f, 0), VelAfterFrame(ps));
+            Near(new Vector3(0.08f, -0.06f, 0), VelAfterFrame(ps));
         }
 
         [Fact]
@@ -95,12 +96,13 @@ namespace Game.Tests
             Engine.Reset();
             var ps = Seeker(Vector3.zero, new Vector3(0, 2, 0), Vector3.zero);
             var space = new GameObject("space").transform;
-            space.position = new Vector3(0, 8, 0); // particle at world (0,10,0)
+            space.position = new Vector3(0, 8, 0);
+            space.localScale = Vector3.one * 2; // particle at world (0,12,0)
             var main = ps.main;
             main.simulationSpace = ParticleSystemSimulationSpace.Custom;
             main.customSimulationSpace = space;
             ps.transform.position = new Vector3(0, -50, 0); // own transform ignored
-            Near(new Vector3(0, -0.2f, 0), VelAfterFrame(ps));
+            Near(new Vector3(0, -0.1f, 0), VelAfterFrame(ps));
         }
 
         // Job 22: BloomWrapper

@@ -174,6 +174,7 @@ namespace Dalmevan.Sauce.Internal.Ads
             }
 
             _bannerShown = false;
+            _bannerAd.DeleteCallback();
             DalmevanLog.Log(TAG, "Hiding banner ...");
             _bannerAd.Hide();
         }
@@ -282,6 +283,7 @@ namespace Dalmevan.Sauce.Internal.Ads
             {
                 _bannerAd.Destroy();
                 _bannerAd = null;
+                _bannerShown = false;
             }
 
             if (string.IsNullOrEmpty(adUnit))

@@ -59,6 +59,7 @@ namespace Dalmevan.Sauce.Internal.GDPR
                 {
                     if (onSuccess != null)
                         onSuccess(request);
+                    request.Dispose();
                     // Leaves here so that onError is not also called after onSuccess.
                     yield break;
                 }
@@ -66,6 +67,7 @@ namespace Dalmevan.Sauce.Internal.GDPR
 
             if (onError != null)
                 onError(request);
+            request.Dispose();
         }
     }
 }
