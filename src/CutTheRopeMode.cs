@@ -153,7 +153,7 @@ public class CutTheRopeMode : GameMode
         references.ballStartPosition.rotation = Quaternion.identity;
         // Spawned 3 units below the pivot and parented to it, so rotating the pivot swings the
         // ball as a pendulum with a 3-unit rope.
-        currentBall = Instantiate(currentBallParameters.Prefab, references.ballStartPosition.position + Vector3.down * 3f, references.ballStartPosition.rotation, references.ballStartPosition) as Ball;
+        currentBall = Instantiate(currentBallParameters.Prefab, references.ballStartPosition.position + Vector3.down * 3f, references.ballStartPosition.rotation, references.ballStartPosition);
         // Kinematic while hanging so gravity does not pull it off the swing path until ReleaseBall
         // switches it to Dynamic.
         currentBall.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;

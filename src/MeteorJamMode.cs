@@ -137,11 +137,11 @@ public class MeteorJamMode : GameMode
         {
             // The ball spawns on the side opposite the hoop. Facing left, it uses the right start
             // point.
-            currentBall = Instantiate (currentBallParameters.Prefab, references.ballStartRightPosition.position, references.ballStartRightPosition.rotation) as Ball;
+            currentBall = Instantiate (currentBallParameters.Prefab, references.ballStartRightPosition.position, references.ballStartRightPosition.rotation);
         }
         else
         {
-            currentBall = Instantiate (currentBallParameters.Prefab, references.ballStartLeftPosition.position, references.ballStartLeftPosition.rotation) as Ball;
+            currentBall = Instantiate (currentBallParameters.Prefab, references.ballStartLeftPosition.position, references.ballStartLeftPosition.rotation);
         }
 
         // Kinematic until the first tap. Whether AddImpulse moves a kinematic body depends on

@@ -138,7 +138,7 @@ public class NormalLikeGameMode : GameMode
         UIManager.instance.GameStart();
 
         // Spawn ball
-        currentBall = (Ball) GameObject.Instantiate(
+        currentBall = GameObject.Instantiate(
             currentBallParameters.Prefab,
             references.ballStartPosition.position,
             references.ballStartPosition.rotation
@@ -418,7 +418,7 @@ public class NormalLikeGameMode : GameMode
         }
 
         // Respawn ball
-        currentBall = (Ball) GameObject.Instantiate(
+        currentBall = GameObject.Instantiate(
             currentBallParameters.Prefab, 
             references.ballStartPosition.position,
             references.ballStartPosition.rotation
