@@ -3,12 +3,6 @@ using DG.Tweening;
 
 public class DeadlyRoofBottomGameMode : NormalLikeWithoutMultGameMode
 {
-    public DeadlyRoofBottomGameMode()
-        : base()
-    {
-
-    }
-
     /// <summary>
     /// Same as the base spawn, but hoops sit higher (y from -1 to 3.5) and always settle at a fixed
     /// x of ±4.5.

@@ -15,7 +15,6 @@ public class FPSCounter : MonoBehaviour {
     public float GetCurrentFPS()
     {
 		// This is infinity until the first unpaused frame.
-		float fps = 1.0f / deltaTime;
-		return fps;
+		return 1.0f / deltaTime;
     }
 }
