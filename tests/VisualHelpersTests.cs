@@ -14,7 +14,7 @@ namespace Game.Tests
             Assert.True((want - got).magnitude < Tol, $"want {want}, got {got}");
         }
 
-        // Job 20: FPSCounter
+        // FPSCounter
         [Fact]
         public void FpsCounter_EasesTenPercentTowardEachFrameTime()
         {
@@ -45,7 +45,7 @@ namespace Game.Tests
             finally { Time.timeScale = 1; }
         }
 
-        // Job 21: ParticleSeek
+        // ParticleSeek
         static ParticleSystem Seeker(Vector3 target, Vector3 particlePos, Vector3 particleVel)
         {
             var go = new GameObject("ps");
@@ -105,7 +105,7 @@ namespace Game.Tests
             Near(new Vector3(0, -0.1f, 0), VelAfterFrame(ps));
         }
 
-        // Job 22: BloomWrapper
+        // BloomWrapper
         static BloomWrapper Wrapper()
         {
             var w = new GameObject("bloom").AddComponent<BloomWrapper>();
